@@ -1,0 +1,328 @@
+using PeldaRo.Api.Models.PurchasedFiles.GetFileList;
+using PeldaRo.Core.Common;
+using PeldaRo.Core.Logic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+
+namespace PeldaRo.WinForm
+{
+    public partial class FormFileList : Form
+    {
+        #region 事件
+
+        /// <summary>
+        /// 子窗口里面按钮的事件，提供给父窗口使用
+        /// </summary>
+        public event EventHandler? ChildButtonClicked;
+
+        #endregion
+
+        #region 界面列表数据
+
+        /// <summary>
+        /// 界面列表数据
+        /// </summary>
+        List<FileItem> fileItemData;
+
+        #endregion
+
+        #region 构造函数
+
+        /// <summary>
+        /// 校准编号
+        /// </summary>
+        string CallibrationNumber { get; set; }
+
+        /// <summary>
+        /// 校准编码
+        /// </summary>
+        /// <param name="calibrationNumber"></param>
+        public FormFileList(string calibrationNumber)
+        {
+            InitializeComponent();
+            this.CallibrationNumber = calibrationNumber;
+
+            // The singleton keeps a reference to this form through OnList.
+            Singleton<PurchasedFilesLogic>.Instance!.OnList += FormPurchaseList_OnList;
+        }
+        #endregion 
+
+        #region 窗口加载
+
+        /// <summary>
+        /// 窗口加载
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void FormPurchaseList_Load(object sender, EventArgs e)
+        {
+           
+            // The request carries only the calibration number given to the constructor.
+            var executionArgs = new PurchasedFilesLogic.ListExecutionArgs()
+            {
+                Request = new Api.Models.BaseRequest<Api.Models.PurchasedFiles.GetFileList.ListRequestBody>()
+                {
+                    Body = new Api.Models.PurchasedFiles.GetFileList.ListRequestBody()
+                    {
+                        CalibrationNumber = CallibrationNumber
+                    }
+                }
+            };
+            Singleton<PurchasedFilesLogic>.Instance!.ListAsync(executionArgs).ConfigureAwait(false);
+        }
+
+        #endregion
+
+        #region 读取列表响应
+
+        /// <summary>
+        /// 读取列表响应
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void FormPurchaseList_OnList(object? sender, PurchasedFilesLogic.OnListEventArgs e)
+        {
+            // On a modal form, setting DialogResult closes it, so the caller sees Abort. Other
+            // failure codes leave the window open with an empty grid.
+            if (e.Response.Code == "UNLOGIN")
+            {
+                MessageBox.Show("PurchasedFiles/GetFileList: " + e.Response.Message, this.Text);
+                this.DialogResult = DialogResult.Abort;
+                return;
+            }
+
+            if (e.Response.Code != "OK")
+            {
+                MessageBox.Show("PurchasedFiles/GetFileList: " + e.Response.Message, this.Text);
+                return;
+            }        
+
+            fileItemData = e.Response.Body.DataList;
+
+            dataGridView1.DataSource = fileItemData;
+     
+            dataGridView1.ColumnHeadersDefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+          
+            dataGridView1.ColumnHeadersDefaultCellStyle.Font = new Font(dataGridView1.Font, FontStyle.Bold);
+
+            dataGridView1.Columns["Price"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;         
+
+            // Columns come from FileItem property order. dataGridView1_CellClick reads cells 0 to
+            // 4 as id, file name, amount, status and calibration number. Columns 0 and 4 are
+            // hidden but keep their values.
+            dataGridView1.Columns[0].Visible = false;
+            dataGridView1.Columns[4].Visible = false;
+
+            dataGridView1.CellPainting += dataGridView1_CellPainting;
+
+            dataGridView1.CellClick += dataGridView1_CellClick;
+
+        }
+
+        #endregion
+
+        #region 设置购买按钮和购买完成显示
+
+        /// <summary>
+        /// 单元格绘制事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void dataGridView1_CellPainting(object? sender, DataGridViewCellPaintingEventArgs e)
+        {
+            // RowIndex -1 is the header row. Convert.ToBoolean turns a null value into false, so
+            // such rows show the buy image.
+            if (e.ColumnIndex == dataGridView1.Columns["Action"].Index && e.RowIndex >= 0)
+            {    
+                var purchased = Convert.ToBoolean(dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+
+                e.PaintBackground(e.ClipBounds, true); 
+
+                if (!purchased)
+                {
+
+                    using (Image buyImage = PeldaRo.WinForm.Properties.Resources.buy)
+                    {
+                        // The image is inset 90 px on each side. A 300 px cell gives a 120 px wide
+                        // image.
+                        e.Graphics.DrawImage(buyImage, e.CellBounds.Left + 90, e.CellBounds.Top - 4,
+                                            e.CellBounds.Width - 180, e.CellBounds.Height);
+                    }
+                }
+                else
+                {
+                    //Pruchased文本
+                    Color textColor = Color.White;
+
+                    e.Graphics.FillRectangle(new SolidBrush(Color.DarkOliveGreen), e.CellBounds);
+
+                    Font font = new Font(e.CellStyle.Font, FontStyle.Bold);
+                    TextRenderer.DrawText(e.Graphics, "Purchased", font, e.CellBounds, textColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+
+                    using (Pen pen = new Pen(Color.Black))
+                    {
+                        e.Graphics.DrawRectangle(pen, e.CellBounds);
+                    }
+
+                    font.Dispose();
+
+                    e.Handled = true;
+                }               
+
+                // Marking the cell handled stops the grid from drawing the raw True/False value
+                // over the custom painting.
+                e.Handled = true;
+            }
+        }
+
+        #endregion
+
+        #region 获取支付连接并打开
+
+        /// <summary>
+        /// 列表点击事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private async void dataGridView1_CellClick(object? sender, DataGridViewCellEventArgs e)
+        {
+            // A click on any cell of a data row starts a purchase, not only a click on the Action
+            // column.
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
+            {
+                this.Cursor = Cursors.WaitCursor;
+
+                var row = dataGridView1.Rows[e.RowIndex];
+
+                var id = row.Cells[0].Value.ToString(); 
+                var fileName = row.Cells[1].Value.ToString();
+
+                var fileAmount = row.Cells[2].Value.ToString();
+
+                var status = row.Cells[3].Value.ToString();
+
+                var calibrationNumber = row.Cells[4].Value.ToString();
+
+                double amountDouble = Convert.ToDouble(fileAmount);
+
+                var currency = "USD";
+
+                // Cell 3 holds a bool, and its ToString gives "True" for files already bought.
+                if (status == "True")
+                {
+                    MessageBox.Show("Already Buy This File");
+
+                    this.Cursor = Cursors.Arrow;
+
+                    return;
+                }
+
+                if (amountDouble == 0)
+                {
+                    MessageBox.Show("File Amount Not Valid");
+
+                    this.Cursor = Cursors.Arrow;
+
+                    return;
+                }
+
+                // The parent is told first. The payment is created only after this window closes
+                // and the user dismisses the message.
+                ChildButtonClicked?.Invoke(this, EventArgs.Empty);
+
+                this.Close();
+
+                MessageBox.Show("Please complete transaction on browser");
+
+                var ppayment = new PayPalPayment(CustomerTransactionLogic.CustomerTransactionAdd(amountDouble, calibrationNumber!, id!));
+
+                var PayLink = ppayment.CreatePayment(amountDouble, currency);
+
+                // A null or empty link opens no browser.
+                if (!string.IsNullOrEmpty(PayLink))
+                {
+                    // UseShellExecute is needed for .NET to hand a URL to the default browser. On
+                    // other platforms nothing opens and no message is shown.
+                    if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                    {
+                        Process.Start(new ProcessStartInfo(PayLink) { UseShellExecute = true });
+                    }
+                    else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
+                    {
+                        Process.Start("xdg-open", PayLink);
+                    }
+                    else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+                    {
+                        Process.Start("open", PayLink);
+                    }
+                }
+                else
+                {
+                    MessageBox.Show("Payment initiation failed.");
+                }
+
+                this.Cursor = Cursors.Arrow;
+            }
+        }
+
+        #endregion
+
+        #region 窗口控制器设计器自动生成代码
+
+        private System.ComponentModel.IContainer? components = null; 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        DataGridView dataGridView1;
+
+        private void InitializeComponent()
+        {
+            dataGridView1 = new DataGridView();           
+
+            ((System.ComponentModel.ISupportInitialize)dataGridView1).BeginInit();
+
+            SuspendLayout();
+
+            dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+
+            dataGridView1.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+
+            dataGridView1.Location = new Point(1, 1);
+
+            dataGridView1.Name = "dataGridView1";
+
+            dataGridView1.RowTemplate.Height = 25;
+
+            dataGridView1.Size = new Size(798, 444);
+
+            dataGridView1.TabIndex = 0;           
+            
+            AutoScaleDimensions = new SizeF(7F, 15F);
+
+            AutoScaleMode = AutoScaleMode.Font;
+
+            ClientSize = new Size(800, 450);
+
+            Controls.Add(dataGridView1);
+
+            Name = "FormFileList";
+
+            StartPosition = FormStartPosition.CenterScreen;
+
+            Text = "FileList";
+
+            Load += FormPurchaseList_Load;
+            
+            ((System.ComponentModel.ISupportInitialize)dataGridView1).EndInit();
+
+            ResumeLayout(false);
+        }
+        #endregion
+    }
+}
