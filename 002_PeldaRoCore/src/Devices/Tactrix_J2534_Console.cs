@@ -351,7 +351,7 @@ namespace PeldaRo.Core.Devices
             var fileName = Path.Combine(devicesDirectoryName, "lorvonix_console_app.exe");
             var deviceDll = Path.Combine(devicesDirectoryName, "op20pt32.dll");
             // The firewall flag follows the verb as the only extra argument.
-            var processStartInfo = new ProcessStartInfo(fileName, $"\"{deviceDll}\" ReadDTC \"{(diagnosticFirewall ? 1 : 0)}");
+            var processStartInfo = new ProcessStartInfo(fileName, $"\"{deviceDll}\" ReadDTC {(diagnosticFirewall ? 1 : 0)}");
             processStartInfo.CreateNoWindow = true;
             processStartInfo.RedirectStandardError = true;
             processStartInfo.RedirectStandardInput = true;
@@ -417,7 +417,7 @@ namespace PeldaRo.Core.Devices
             var devicesDirectoryName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices/Tactrix_J2534/");
             var fileName = Path.Combine(devicesDirectoryName, "lorvonix_console_app.exe");
             var deviceDll = Path.Combine(devicesDirectoryName, "op20pt32.dll");
-            var processStartInfo = new ProcessStartInfo(fileName, $"\"{deviceDll}\" ClearDTC \"{(diagnosticFirewall ? 1 : 0)}");
+            var processStartInfo = new ProcessStartInfo(fileName, $"\"{deviceDll}\" ClearDTC {(diagnosticFirewall ? 1 : 0)}");
             processStartInfo.CreateNoWindow = true;
             processStartInfo.RedirectStandardError = true;
             processStartInfo.RedirectStandardInput = true;

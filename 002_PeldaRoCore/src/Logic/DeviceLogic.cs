@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using PeldaRo.DeviceInterface;
-using PeldaRo.DeviceInterface.DeviceEvents;
+using static PeldaRo.DeviceInterface.DeviceEvents;
 using PeldaRo.Api.Models;
 using PeldaRo.Api.Models.Core;
 using PeldaRo.Api.Models.File;
