@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using PeldaRo.Api.Models.Enums.List;
 using PeldaRo.Core.Config;
@@ -63,6 +65,32 @@ namespace PeldaRo.Tests
             var e = await DeviceLogic.Instance.WriteTuneAsync(new DeviceLogic.WriteTuneExecutionArgs() { FileId = 0 });
             Assert.Equal("NG", e.Code);
             Assert.Equal("File doesn't exist!", e.Message);
+        }
+
+        [Fact]
+        public async Task WriteTuneAsyncFetchesTheFileInChunksThenWritesIt()
+        {
+            using (await ApiStandIn.StartAsync())
+            {
+                var events = new List<(string Code, string Message, ulong WrittenBytes, ulong TotalBytes, decimal Percentage)>();
+                DeviceEvents.OnWriteTuneDelegate onWriteTune = (s, e) => events.Add((e.Code, e.Message, e.WrittenBytes, e.TotalBytes, e.Percentage));
+                DeviceEvents.OnWriteTune += onWriteTune;
+                DeviceEvents.OnWriteTuneEventArgs result;
+                try
+                {
+                    result = await DeviceLogic.Instance.WriteTuneAsync(new DeviceLogic.WriteTuneExecutionArgs() { Config = new DeviceConfig(), FileId = 2 });
+                }
+                finally
+                {
+                    DeviceEvents.OnWriteTune -= onWriteTune;
+                }
+                Assert.Equal("OK", result.Code);
+                var fetched = events.Where(e => e.Message.StartsWith("Fetching file... ")).ToList();
+                Assert.True(fetched.Count >= 3);
+                Assert.Equal(5049UL, fetched.Last().WrittenBytes);
+                Assert.Equal(5049UL, fetched.Last().TotalBytes);
+                Assert.Equal(100m, events.Last(e => e.Message.StartsWith("Writing ")).Percentage);
+            }
         }
     }
 }
