@@ -78,7 +78,7 @@ public partial class FormDTC : Form
 
         // Empty segments are dropped, so "1..4" splits like "1.4". The second segment wins even
         // when it is zero: "1.4.0" gives "V4", but "3.0" gives "V0".
-        var parts = rawVersion.Split('.', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);
+        var parts = rawVersion.Split('.').Select(part => part.Trim()).Where(part => part.Length > 0).ToArray();
         if (parts.Length >= 2 && int.TryParse(parts[1], out var minor))
         {
             return $"V{minor}";

@@ -175,7 +175,7 @@ namespace PeldaRo.Tests
             }
         }
 
-        internal static async Task<PurchasedFilesLogic.OnListEventArgs> PurchasedListAsync()
+        private static async Task<PurchasedFilesLogic.OnListEventArgs> PurchasedListAsync()
         {
             PurchasedFilesLogic.OnListEventArgs list = null;
             PurchasedFilesLogic.OnListDelegate onList = (s, e) => list = e;
