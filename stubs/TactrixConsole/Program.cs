@@ -54,13 +54,13 @@ namespace PeldaRo.TactrixConsole
         /// </summary>
         private static int WriteTune(string filePath, int interDelayMs, int chunkSize, int eraseDelayMs)
         {
-            if (!File.Exists(filePath) || new FileInfo(filePath).Length == 0)
+            var file = new FileInfo(filePath);
+            if (!file.Exists || file.Length == 0)
             {
                 Console.WriteLine($"[NG] The tune file \"{filePath}\" is missing or empty.");
                 return 1;
             }
-            long length = new FileInfo(filePath).Length;
-            long blocks = (length + chunkSize - 1) / chunkSize;
+            long blocks = (file.Length + chunkSize - 1) / chunkSize;
             Console.WriteLine("[ING] Erasing ECU...");
             Thread.Sleep(eraseDelayMs);
             for (long block = 1; block <= blocks; block++)
@@ -69,7 +69,7 @@ namespace PeldaRo.TactrixConsole
                 Console.WriteLine($"[PROGRESS] {block * 100 / blocks}");
                 Thread.Sleep(interDelayMs);
             }
-            Console.WriteLine($"[OK] {length} bytes written.");
+            Console.WriteLine($"[OK] {file.Length} bytes written.");
             return 0;
         }
     }
