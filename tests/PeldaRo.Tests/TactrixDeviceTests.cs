@@ -93,18 +93,7 @@ namespace PeldaRo.Tests
         {
             using (await ApiStandIn.StartAsync())
             {
-                var events = new List<(string Code, string Message, decimal Percentage)>();
-                DeviceEvents.OnWriteTuneDelegate onWriteTune = (s, e) => events.Add((e.Code, e.Message, e.Percentage));
-                DeviceEvents.OnWriteTune += onWriteTune;
-                DeviceEvents.OnWriteTuneEventArgs result;
-                try
-                {
-                    result = await DeviceLogic.Instance.WriteTuneAsync(new DeviceLogic.WriteTuneExecutionArgs() { Config = new DeviceConfig(), FileId = 2 });
-                }
-                finally
-                {
-                    DeviceEvents.OnWriteTune -= onWriteTune;
-                }
+                var (result, events) = await TestDeviceTests.WriteTuneWithEventsAsync();
                 Assert.Equal("OK", result.Code);
                 Assert.Equal("File written.", result.Message);
                 Assert.Contains(events, e => e.Message == "Writing block 3/5" && e.Percentage == 60);

@@ -72,24 +72,31 @@ namespace PeldaRo.Tests
         {
             using (await ApiStandIn.StartAsync())
             {
-                var events = new List<(string Code, string Message, ulong WrittenBytes, ulong TotalBytes, decimal Percentage)>();
-                DeviceEvents.OnWriteTuneDelegate onWriteTune = (s, e) => events.Add((e.Code, e.Message, e.WrittenBytes, e.TotalBytes, e.Percentage));
-                DeviceEvents.OnWriteTune += onWriteTune;
-                DeviceEvents.OnWriteTuneEventArgs result;
-                try
-                {
-                    result = await DeviceLogic.Instance.WriteTuneAsync(new DeviceLogic.WriteTuneExecutionArgs() { Config = new DeviceConfig(), FileId = 2 });
-                }
-                finally
-                {
-                    DeviceEvents.OnWriteTune -= onWriteTune;
-                }
+                var (result, events) = await WriteTuneWithEventsAsync();
                 Assert.Equal("OK", result.Code);
                 var fetched = events.Where(e => e.Message.StartsWith("Fetching file... ")).ToList();
                 Assert.True(fetched.Count >= 3);
                 Assert.Equal(5049UL, fetched.Last().WrittenBytes);
                 Assert.Equal(5049UL, fetched.Last().TotalBytes);
                 Assert.Equal(100m, events.Last(e => e.Message.StartsWith("Writing ")).Percentage);
+            }
+        }
+
+        /// <summary>
+        /// WriteTuneAsync of file 2 through the selected device, with every OnWriteTune event it raised.
+        /// </summary>
+        internal static async Task<(DeviceEvents.OnWriteTuneEventArgs Result, List<(string Code, string Message, ulong WrittenBytes, ulong TotalBytes, decimal Percentage)> Events)> WriteTuneWithEventsAsync()
+        {
+            var events = new List<(string Code, string Message, ulong WrittenBytes, ulong TotalBytes, decimal Percentage)>();
+            DeviceEvents.OnWriteTuneDelegate onWriteTune = (s, e) => events.Add((e.Code, e.Message, e.WrittenBytes, e.TotalBytes, e.Percentage));
+            DeviceEvents.OnWriteTune += onWriteTune;
+            try
+            {
+                return (await DeviceLogic.Instance.WriteTuneAsync(new DeviceLogic.WriteTuneExecutionArgs() { Config = new DeviceConfig(), FileId = 2 }), events);
+            }
+            finally
+            {
+                DeviceEvents.OnWriteTune -= onWriteTune;
             }
         }
     }
