@@ -230,7 +230,7 @@ namespace PeldaRo.ApiServer
         }
 
         /// <summary>
-        /// Count bytes from Pos (4096 when Count is 0) as Base64, with the next Pos; Count 0 at the end.
+        /// Count bytes of a free or bought file from Pos (4096 when Count is 0) as Base64, with the next Pos; Count 0 at the end.
         /// </summary>
         private BaseResponse GetFile(BaseRequest<GetRequestBody> request, Customer customer)
         {
@@ -238,6 +238,10 @@ namespace PeldaRo.ApiServer
             if (file == null)
             {
                 return Refuse("File doesn't exist!");
+            }
+            if (file.Price != 0 && !HasBought(customer, file))
+            {
+                return Refuse("You haven't bought this file!");
             }
             byte[] content = File.ReadAllBytes(Path.Combine(Data.Folder, file.Path));
             int pos = (int)Math.Min(request.Body.Pos, content.Length);

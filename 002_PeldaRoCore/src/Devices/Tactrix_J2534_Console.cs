@@ -87,12 +87,6 @@ namespace PeldaRo.Core.Devices
             var process = Process.Start(processStartInfo);
             process.OutputDataReceived += new DataReceivedEventHandler((s, e) => outputDataReceived(e.Data));
             process.ErrorDataReceived += new DataReceivedEventHandler((s, e) => errorDataReceived(e.Data));
-            // This handler reads the exit code but does not use it, so the exit code never changes
-            // the result.
-            process.Exited += new EventHandler((s, e) =>
-            {
-                int exitCode = process.ExitCode;
-            });
             process.EnableRaisingEvents = true;
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
@@ -184,10 +178,6 @@ namespace PeldaRo.Core.Devices
             var process = Process.Start(processStartInfo);
             process.OutputDataReceived += new DataReceivedEventHandler((s, e) => outputDataReceived(e.Data));
             process.ErrorDataReceived += new DataReceivedEventHandler((s, e) => errorDataReceived(e.Data));
-            process.Exited += new EventHandler((s, e) =>
-            {
-                int exitCode = process.ExitCode;
-            });
             process.EnableRaisingEvents = true;
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
@@ -282,10 +272,6 @@ namespace PeldaRo.Core.Devices
             var process = Process.Start(processStartInfo);
             process.OutputDataReceived += new DataReceivedEventHandler((s, e) => outputDataReceived(e.Data));
             process.ErrorDataReceived += new DataReceivedEventHandler((s, e) => errorDataReceived(e.Data));
-            process.Exited += new EventHandler((s, e) =>
-            {
-                int exitCode = process.ExitCode;
-            });
             process.EnableRaisingEvents = true;
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
@@ -362,10 +348,6 @@ namespace PeldaRo.Core.Devices
             var process = Process.Start(processStartInfo);
             process.OutputDataReceived += new DataReceivedEventHandler((s, e) => outputDataReceived(e.Data));
             process.ErrorDataReceived += new DataReceivedEventHandler((s, e) => errorDataReceived(e.Data));
-            process.Exited += new EventHandler((s, e) =>
-            {
-                int exitCode = process.ExitCode;
-            });
             process.EnableRaisingEvents = true;
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
@@ -428,10 +410,6 @@ namespace PeldaRo.Core.Devices
             var process = Process.Start(processStartInfo);
             process.OutputDataReceived += new DataReceivedEventHandler((s, e) => outputDataReceived(e.Data));
             process.ErrorDataReceived += new DataReceivedEventHandler((s, e) => errorDataReceived(e.Data));
-            process.Exited += new EventHandler((s, e) =>
-            {
-                int exitCode = process.ExitCode;
-            });
             process.EnableRaisingEvents = true;
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
