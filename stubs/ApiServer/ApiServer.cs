@@ -225,7 +225,7 @@ namespace PeldaRo.ApiServer
             var body = request.Body;
             return Answer(Page<FileList.ListResponseBody, FileList.FileItem>(body, Data.Files
                 .Where(file => Matches(body.Type, file.Type) && Matches(body.SpecialFunction, file.SpecialFunction)
-                    && Matches(body.CalibrationNumber, file.CalibrationNumber) && (file.Price == 0 || HasBought(customer, file)))
+                    && Matches(body.CalibrationNumber, file.CalibrationNumber) && IsFreeOrBought(customer, file))
                 .Select(file => new FileList.FileItem() { Id = file.Id, Type = file.Type, Name = file.Name })));
         }
 
@@ -239,7 +239,7 @@ namespace PeldaRo.ApiServer
             {
                 return Refuse("File doesn't exist!");
             }
-            if (file.Price != 0 && !HasBought(customer, file))
+            if (!IsFreeOrBought(customer, file))
             {
                 return Refuse("You haven't bought this file!");
             }
@@ -258,6 +258,14 @@ namespace PeldaRo.ApiServer
         private static bool Matches(string filter, string value)
         {
             return string.IsNullOrEmpty(filter) || filter == value;
+        }
+
+        /// <summary>
+        /// The rule of File/List and File/Get: a free file, or one the customer has a completed transaction for.
+        /// </summary>
+        private bool IsFreeOrBought(Customer customer, StoredFile file)
+        {
+            return file.Price == 0 || HasBought(customer, file);
         }
 
         private bool HasBought(Customer customer, StoredFile file)
