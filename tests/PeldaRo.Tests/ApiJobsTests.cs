@@ -219,7 +219,7 @@ namespace PeldaRo.Tests
                 var added = list.Response.Body.DataList.Single(item => item.PaymentId == token);
                 Assert.Equal("pending", added.Status);
                 Assert.Equal("Stage 2 06A906032HN", added.FileName);
-                Assert.Equal("90", added.Amount);
+                Assert.Equal("89.99", added.Amount);
             }
         }
 

@@ -72,9 +72,7 @@ namespace PeldaRo.Core.Logic
             transactionArgs.Request = new BaseRequest<CustomerTransactionRequestBody>();
             transactionArgs.Request.Body = new CustomerTransactionRequestBody();
 
-            // Convert.ToInt32 on a double rounds half to even, so 2.5 is sent as 2 and 3.5 as 4.
-            // Values outside the Int32 range throw OverflowException.
-            transactionArgs.Request.Body.amount = Convert.ToInt32(amount);
+            transactionArgs.Request.Body.amount = (float)amount;
             // A null string becomes 0. A non-numeric string throws FormatException, and a value
             // out of range throws OverflowException. The same applies to fileId below.
             transactionArgs.Request.Body.customer_id = Convert.ToInt32(customerId);
