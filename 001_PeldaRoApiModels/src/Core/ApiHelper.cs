@@ -4,6 +4,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace PeldaRo.Api.Models.Core
 {
@@ -42,9 +43,9 @@ namespace PeldaRo.Api.Models.Core
                         }
                         catch (Exception ex)
                         {
-                            // Message is inserted without escaping; a quote or backslash in it
-                            // makes the JSON invalid.
-                            return "{\"Code\":\"Error\",\"Message\":\"" + ex.Message + "\"}";
+                            // The message is escaped by the serializer, so a quote, backslash or
+                            // line break in it keeps the JSON valid.
+                            return JsonConvert.SerializeObject(new { Code = "Error", Message = ex.Message });
                         }
                         finally
                         {
