@@ -44,9 +44,10 @@ public partial class FormDTC : Form
         // Starts a read as soon as the window opens, without the SelectedDevice check the buttons
         // do, and without waiting for the result.
         Singleton<DeviceLogic>.Instance!.ReadDTCAsync(executionArgs).ConfigureAwait(false);
-        // The designer creates both buttons disabled. They become usable only once the form has
-        // loaded.
-        buttonReadDTC.Enabled = true;
+        // The designer creates both buttons disabled. Clear becomes usable once the form has
+        // loaded; Read only when DeviceEvents_OnReadDTC gets the final code of the read started
+        // here, or at once when no device is selected, so a click says so.
+        buttonReadDTC.Enabled = Core.Config.Configuration.SelectedDevice == null;
         buttonClearDTC.Enabled = true;
     }
 

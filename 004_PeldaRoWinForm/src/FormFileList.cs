@@ -42,8 +42,9 @@ namespace PeldaRo.WinForm
             InitializeComponent();
             this.CallibrationNumber = calibrationNumber;
 
-            // The singleton keeps a reference to this form through OnList.
+            // The singleton keeps a reference to this form through OnList until the form closes.
             Singleton<PurchasedFilesLogic>.Instance!.OnList += FormPurchaseList_OnList;
+            FormClosed += (s, e) => Singleton<PurchasedFilesLogic>.Instance!.OnList -= FormPurchaseList_OnList;
         }
         #endregion 
 
@@ -154,7 +155,7 @@ namespace PeldaRo.WinForm
                     //Pruchased文本
                     Color textColor = Color.White;
 
-                    e.Graphics.FillRectangle(new SolidBrush(Color.DarkOliveGreen), e.CellBounds);
+                    e.Graphics.FillRectangle(Brushes.DarkOliveGreen, e.CellBounds);
 
                     Font font = new Font(e.CellStyle.Font, FontStyle.Bold);
                     TextRenderer.DrawText(e.Graphics, "Purchased", font, e.CellBounds, textColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
@@ -186,9 +187,9 @@ namespace PeldaRo.WinForm
         /// <param name="e"></param>
         private async void dataGridView1_CellClick(object? sender, DataGridViewCellEventArgs e)
         {
-            // A click on any cell of a data row starts a purchase, not only a click on the Action
-            // column.
-            if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
+            // Only a click on the Action cell of a data row starts a purchase; other cells just
+            // select the row.
+            if (e.RowIndex >= 0 && e.ColumnIndex == dataGridView1.Columns["Action"].Index)
             {
                 this.Cursor = Cursors.WaitCursor;
 
@@ -234,9 +235,10 @@ namespace PeldaRo.WinForm
 
                 MessageBox.Show("Please complete transaction on browser");
 
-                var ppayment = new PayPalPayment(CustomerTransactionLogic.CustomerTransactionAdd(amountDouble, calibrationNumber!, id!));
+                // No payment is made for a transaction the server did not store.
+                var token = await CustomerTransactionLogic.CustomerTransactionAdd(amountDouble, calibrationNumber!, id!);
 
-                var PayLink = ppayment.CreatePayment(amountDouble, currency);
+                var PayLink = token == null ? null : new PayPalPayment(token).CreatePayment(amountDouble, currency);
 
                 // A null or empty link opens no browser.
                 if (!string.IsNullOrEmpty(PayLink))

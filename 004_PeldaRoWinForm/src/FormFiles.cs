@@ -34,6 +34,8 @@ namespace PeldaRo.WinForm
             PeldaRo.Core.Common.Singleton<FileLogic>.
                 Instance.OnList +=
                 FileLogic_OnList;
+            // The singleton lets go of this form when it closes.
+            FormClosed += (s, e) => PeldaRo.Core.Common.Singleton<FileLogic>.Instance.OnList -= FileLogic_OnList;
         }
 
         private void FormFiles_Load(object sender, EventArgs e)

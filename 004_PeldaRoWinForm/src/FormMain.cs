@@ -59,7 +59,7 @@ public partial class FormMain : Form
             return;
         }
 
-        // The button stays disabled until the run ends: OK, NG, or no file chosen.
+        // The button stays disabled until the run ends with OK or NG; no file chosen ends with NG.
         buttonSpecialFunction.Enabled = false;
         var executionArgs = new SpecialFunctionLogic.DoExecutionArgs()
         {
@@ -88,10 +88,6 @@ public partial class FormMain : Form
                     Api.Models.File.List.FileItem? chosenFile = null;
                     formFiles.FormClosing += (s, args) => chosenFile = formFiles.SelectedFile;
                     Singleton<SpecialFunctionLogic>.Instance.SelectedFile = formFiles.ShowDialog(this) == DialogResult.OK ? chosenFile : null;
-                }
-                if (Singleton<SpecialFunctionLogic>.Instance.SelectedFile == null)
-                {
-                    buttonSpecialFunction.Enabled = true;
                 }
             }));
             LogInfo(Singleton<SpecialFunctionLogic>.Instance.SelectedFile?.Name ?? "No file chosen.", "Choose");

@@ -197,10 +197,9 @@ namespace PeldaRo.Tests
         [Fact]
         public async Task AddedTransactionIsListedPending()
         {
-            using (var api = await ApiStandIn.StartAsync())
+            using (await ApiStandIn.StartAsync())
             {
-                string token = CustomerTransactionLogic.CustomerTransactionAdd(89.99, "1", "3");
-                await ApiStandIn.WaitUntilAsync(() => api.Server.Data.Transactions.Count == 2);
+                string token = await CustomerTransactionLogic.CustomerTransactionAdd(89.99, "1", "3");
 
                 CustomerTransactionLogic.OnListEventArgs list = null;
                 CustomerTransactionLogic.OnListDelegate onList = (s, e) => list = e;
@@ -221,6 +220,8 @@ namespace PeldaRo.Tests
                 Assert.Equal("Stage 2 06A906032HN", added.FileName);
                 Assert.Equal("89.99", added.Amount);
             }
+            // With the server gone nothing is stored, so no token comes back.
+            Assert.Null(await CustomerTransactionLogic.CustomerTransactionAdd(89.99, "1", "3"));
         }
 
         [Fact]

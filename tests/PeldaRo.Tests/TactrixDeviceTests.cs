@@ -160,7 +160,7 @@ namespace PeldaRo.Tests
 
         [Theory]
         [InlineData(1, "OK")]
-        [InlineData(0, "CHOOSING")]
+        [InlineData(0, "NG")]
         public async Task SpecialFunctionWritesTheFileChosenInItsChoosingHandler(int fileId, string lastCode)
         {
             using (await ApiStandIn.StartAsync())

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -10,7 +11,8 @@ namespace PeldaRo.Tests
     /// <summary>
     /// Shows a window modally, as the program does, on one STA thread kept for every window (Mono's
     /// WinForms hands async results back to the thread that first ran it), and calls step every
-    /// 50 ms on that thread until step answers true (or 20 s pass); then closes the window.
+    /// 50 ms on that thread until step answers true (or 20 s pass); then closes it and any window
+    /// it left open.
     /// </summary>
     internal static class WindowRunner
     {
@@ -59,7 +61,11 @@ namespace PeldaRo.Tests
                                 if (done || error != null || stopwatch.Elapsed > TimeSpan.FromSeconds(20))
                                 {
                                     timer.Stop();
-                                    form.Close();
+                                    // A message box the window left open would block its close.
+                                    foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                                    {
+                                        open.Close();
+                                    }
                                 }
                             };
                             timer.Start();

@@ -23,41 +23,54 @@ namespace PeldaRo.Core.Devices
         private uint pChannelId;
 
         /// <summary>
-        /// Buffer layout the native Identify call fills in; each array length fixes how many bytes
-        /// that field can hold.
+        /// Buffer layout the native Identify call fills in; each array is marshaled inline with the
+        /// length its SizeConst gives, the same length the constructor gives it.
         /// </summary>
         public struct IdentificationData_s
         {
             /// Attempt counter available in Console mode [MSB, ..., LSB]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)]
             public byte[] ProgAttemptCounter;
             /// Factory code [MSB, ..., LSB]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] Identification;
             /// ECU calibration identification [00, cal.num.2, cal.num.1]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public byte[] ECUIdentification;
             /// Part-number stamped in the ECU hardware [ASCII]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
             public byte[] HardwarePartNumber;
             /// Part-number of the loaded software [ASCII]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 30)]
             public byte[] SoftwarePartNumber;
             /// Hardware version [MSB, ..., LSB]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public byte[] HardwareVersion;
             /// Reserved
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 9)]
             public byte[] SoftwareVersionInformation;
             /// Reserved
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public byte[] BootSoftwareVersion;
             /// Identification of Hardware supplier [ASCII]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
             public byte[] HardwareSupplier;
             /// identification of Hardware supplier [ASCII]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
             public byte[] HardwareSupplierId;
             /// Record of all ECU reflashes
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 100)]
             public byte[] Fingerprint;
             /// History of the 30 last flashes
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 30)]
             public byte[] FingerprintHistory;
             /// Vehicle identification number [ASCII]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
             public byte[] VIN;
 
             /// <summary>
-            /// Arrays are sized here so the native side has room to write into; changing a length
-            /// changes how many bytes of that field are kept.
+            /// Arrays are sized here as their SizeConst gives, so the native side has room to write
+            /// into; a length changes in both places.
             /// </summary>
             public IdentificationData_s()
             {
@@ -203,12 +216,11 @@ namespace PeldaRo.Core.Devices
             riIdentification.Body.DeviceName = "";
             riIdentification.Body.DriverVersion = pDllVersion.ToString();
             riIdentification.Body.FirmwareVersion = pFirmwareVersion.ToString();
-            // The whole buffer is decoded, padding included. For example, an 8-character part
-            // number in the 10-byte field yields a 10-character string ending in two '\0'
-            // characters.
-            riIdentification.Body.HardwareNumber = Encoding.ASCII.GetString(ecuInformation.HardwarePartNumber);
-            riIdentification.Body.SoftwareNumber = Encoding.ASCII.GetString(ecuInformation.SoftwarePartNumber);
-            riIdentification.Body.VIN = Encoding.ASCII.GetString(ecuInformation.VIN);
+            // The '\0' padding after the text is dropped. For example, an 8-character part number
+            // in the 10-byte field yields an 8-character string.
+            riIdentification.Body.HardwareNumber = Encoding.ASCII.GetString(ecuInformation.HardwarePartNumber).TrimEnd('\0');
+            riIdentification.Body.SoftwareNumber = Encoding.ASCII.GetString(ecuInformation.SoftwarePartNumber).TrimEnd('\0');
+            riIdentification.Body.VIN = Encoding.ASCII.GetString(ecuInformation.VIN).TrimEnd('\0');
 
             riIdentification.Code = "OK";
             riIdentification.Message = "Device identified.";

@@ -51,21 +51,21 @@ namespace PeldaRo.Core.Logic
         }
 
         /// <summary>
-        /// The server response is discarded, so callers cannot read the result of the add from this
-        /// method.
+        /// Answers the server's response, so callers can tell whether the transaction was stored.
         /// </summary>
-        public async Task AddCustomerTransactionAsync(CustomerTransactionExecutionArgs args)
+        public async Task<BaseResponse<CustomerTransactionResponseBody>> AddCustomerTransactionAsync(CustomerTransactionExecutionArgs args)
         {
-            await ApiClient.StartAsync<CustomerTransactionRequestBody, CustomerTransactionResponseBody>(args.Request);
+            return await ApiClient.StartAsync<CustomerTransactionRequestBody, CustomerTransactionResponseBody>(args.Request);
         }
 
         /// <summary>
-        /// Adds a pending debit transaction for the customer and returns its token
+        /// Adds a pending debit transaction for the customer and returns its token once the server
+        /// has stored it, or null when the server did not
         /// </summary>
         /// <param name="amount">The amount</param>
         /// <param name="customerId">The customer Id</param>
         /// <param name="fileId">file id</param>
-        public static string CustomerTransactionAdd(double amount, string customerId, string fileId)
+        public static async Task<string> CustomerTransactionAdd(double amount, string customerId, string fileId)
         {
             //Adding the customer transaction
             var transactionArgs = new CustomerTransactionExecutionArgs();
@@ -80,14 +80,12 @@ namespace PeldaRo.Core.Logic
             transactionArgs.Request.Body.transaction_start_date = DateTime.Now;
             transactionArgs.Request.Body.status = "pending";
             transactionArgs.Request.Body.type = "Debit";
-            // The token is made here on the client, so it is known before the server replies. That
-            // is what lets the method return it at once.
+            // The token is made here on the client and sent with the transaction.
             transactionArgs.Request.Body.transaction_token = Guid.NewGuid().ToString();
-            // The task is not awaited. The token is returned before the server has stored the
-            // transaction, and any failure of the request is not seen by this caller.
-            Singleton<CustomerTransactionLogic>.Instance.AddCustomerTransactionAsync(transactionArgs).ConfigureAwait(false);
+            // The token is returned only after the server has stored the transaction.
+            var response = await Singleton<CustomerTransactionLogic>.Instance.AddCustomerTransactionAsync(transactionArgs);
 
-            return transactionArgs.Request.Body.transaction_token;
+            return response.Code == "OK" ? transactionArgs.Request.Body.transaction_token : null;
         }
 
         #endregion

@@ -11,6 +11,7 @@ using PeldaRo.Api.Models.Account;
 using PeldaRo.Api.Models.Account.Check;
 using PeldaRo.Core.Common;
 using PeldaRo.Core.Devices;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace PeldaRo.Core.Logic
@@ -204,6 +205,11 @@ namespace PeldaRo.Core.Logic
                     respGet = await ApiClient.StartAsync<GetRequestBody, GetResponseBody>(reqGet);
                     if (respGet.Code != "OK")
                     {
+                        // The partly fetched file is closed and removed, because no later step
+                        // would use it.
+                        fs.Close();
+                        await Task.Run(() => File.Delete(filePath));
+
                         e.Code = respGet.Code;
                         e.Message = respGet.Message;
                         DeviceEvents.OnWriteTuneNotify(this, e);
@@ -253,13 +259,13 @@ namespace PeldaRo.Core.Logic
                 return e;
             }
 
-            // The progress poll is started and not awaited, so reports arrive while WriteTune
-            // blocks on its own worker thread.
-            Task.Run(() =>
+            // The progress poll runs beside the write, so reports arrive while WriteTune blocks on
+            // its own worker thread. It shares e with the flashing flow and stops once the write
+            // has returned; the final report waits for it, so the two never change e at once.
+            bool finished = false;
+            Task poll = Task.Run(() =>
             {
-                // This poll shares e with the flashing flow. It keeps running while the code is
-                // "ING" or "OK" and stops once the final result sets any other code.
-                while (e.Code == "ING" || e.Code == "OK")
+                while (!Volatile.Read(ref finished))
                 {
                     ResultInformation<decimal> ret = device.GetWriteTuneProgress();
 
@@ -275,7 +281,7 @@ namespace PeldaRo.Core.Logic
                     if (ret.Body == 100)
                         break;
                 }
-            }).ConfigureAwait(false);
+            });
 
             ResultInformation ret = await Task.Run(() =>
             {
@@ -285,9 +291,11 @@ namespace PeldaRo.Core.Logic
                 File.Delete(filePath);
                 return result;
             });
+            Volatile.Write(ref finished, true);
+            await poll;
 
-            // The device is disconnected only after the write worker has finished, so the progress
-            // poll can still query it until then.
+            // The device is disconnected only after the write worker and the progress poll have
+            // finished, so the poll can still query it until then.
             device.DisconnectAndClose();
 
             e.Code = ret.Code;
@@ -332,6 +340,9 @@ namespace PeldaRo.Core.Logic
                     respGet = await ApiClient.StartAsync<GetRequestBody, GetResponseBody>(reqGet);
                     if (respGet.Code != "OK")
                     {
+                        fs.Close();
+                        await Task.Run(() => File.Delete(filePath));
+
                         // Unlike WriteTuneAsync, a download failure here is always reported as
                         // "NG" and does not carry the server's code.
                         e.Code = "NG";
@@ -375,11 +386,12 @@ namespace PeldaRo.Core.Logic
                 return;
             }
 
-            // The progress poll is started and not awaited. It shares e with the recovery flow and
-            // stops when the final code is neither "ING" nor "OK".
-            Task.Run(() =>
+            // The progress poll runs beside the recovery. It shares e with the recovery flow and
+            // stops once the recovery has returned; the final report waits for it.
+            bool finished = false;
+            Task poll = Task.Run(() =>
             {
-                while (e.Code == "ING" || e.Code == "OK")
+                while (!Volatile.Read(ref finished))
                 {
                     ResultInformation<decimal> ret = device.GetRecoverOEMOrStockProgress();
 
@@ -393,7 +405,7 @@ namespace PeldaRo.Core.Logic
                     if (ret.Body == 100)
                         break;
                 }
-            }).ConfigureAwait(false);
+            });
 
             ResultInformation ret = await Task.Run(() =>
             {
@@ -403,6 +415,8 @@ namespace PeldaRo.Core.Logic
                 File.Delete(filePath);
                 return result;
             });
+            Volatile.Write(ref finished, true);
+            await poll;
 
             device.DisconnectAndClose();
 

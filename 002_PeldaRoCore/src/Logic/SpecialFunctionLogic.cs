@@ -44,10 +44,12 @@ namespace PeldaRo.Core.Logic
             e.Code = "CHOOSING"; e.Message = "";
             OnDo?.Invoke(this, e);
 
-            // With no selection the method returns silently, without a final "NG" or "OK", so
-            // listeners cannot tell this apart from a run still in progress.
+            // With no selection the run ends with "NG" and an empty message, as an identify failure
+            // does.
             if (SelectedFile == null)
             {
+                e.Code = "NG"; e.Message = "";
+                OnDo?.Invoke(this, e);
                 return;
             }
             // The selection is copied so that a later change to SelectedFile cannot affect the
