@@ -221,7 +221,7 @@ namespace PeldaRo.DeviceInterface
             /// Not initialised by the constructor, so it is null unless the sender assigns a list;
             /// an empty list means no fault codes were returned.
             /// </summary>
-            public List<DTCInformation> DCTInfoList { get; set; }
+            public List<DTCInformation> DTCInfoList { get; set; }
             public OnReadDTCEventArgs()
             {
             }

@@ -204,9 +204,9 @@ public partial class FormDTC : Form
             // A null message becomes blank, which LogInfoDTC shows as an empty line.
             LogInfoDTC(e.Message ?? "", "ReadDTC", true);
             // A null or empty list logs no entries but still reports the read as finished.
-            if (e.DCTInfoList != null && e.DCTInfoList.Count > 0)
+            if (e.DTCInfoList != null && e.DTCInfoList.Count > 0)
             {
-                foreach (var item in e.DCTInfoList)
+                foreach (var item in e.DTCInfoList)
                 {
                     LogDebug($"DTC={item.DTCCode}, Status={item.DTCStatus}, Message={item.DTCMessage}", "ReadDTC", true);
                 }

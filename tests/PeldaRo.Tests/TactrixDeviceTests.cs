@@ -142,14 +142,14 @@ namespace PeldaRo.Tests
             try
             {
                 await DeviceLogic.Instance.ReadDTCAsync(new DeviceLogic.ReadDTCExecutionArgs() { Config = new DeviceConfig() });
-                Assert.Equal(new[] { "P0101", "P0420", "P0301" }, read.Last().DCTInfoList.Select(item => item.DTCCode));
+                Assert.Equal(new[] { "P0101", "P0420", "P0301" }, read.Last().DTCInfoList.Select(item => item.DTCCode));
 
                 await DeviceLogic.Instance.ClearDTCAsync(new DeviceLogic.ClearDTCExecutionArgs() { Config = new DeviceConfig() });
                 Assert.Equal("OK", clear.Code);
 
                 await DeviceLogic.Instance.ReadDTCAsync(new DeviceLogic.ReadDTCExecutionArgs() { Config = new DeviceConfig() });
                 Assert.Equal("OK", read.Last().Code);
-                Assert.Empty(read.Last().DCTInfoList);
+                Assert.Empty(read.Last().DTCInfoList);
             }
             finally
             {

@@ -55,7 +55,7 @@ namespace PeldaRo.Tests
                 DeviceEvents.OnClearDTC -= onClear;
             }
             Assert.Equal("OK", read.Code);
-            Assert.Empty(read.DCTInfoList);
+            Assert.Empty(read.DTCInfoList);
             Assert.Equal("OK", clear.Code);
         }
 

@@ -447,7 +447,7 @@ namespace PeldaRo.Core.Logic
 
             e.Code = ret.Code;
             e.Message = ret.Message;
-            e.DCTInfoList = ret.Body;
+            e.DTCInfoList = ret.Body;
             DeviceEvents.OnReadDTCNotify(this, e);
         }
 
