@@ -105,13 +105,13 @@ namespace PeldaRo.Core.Devices
         public static extern int Identify(uint pChannelID, ref IdentificationData_s pIdentificationData);
 
         [DllImport("Devices/Tactrix_J2534/tactrix_op_x86.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int WriteTune(uint pChannelID, byte[] pTuneFileuint8_ts, uint TuneFileSize);
+        public static extern int WriteTune(uint pChannelID, byte[] pTuneFileBytes, uint TuneFileSize);
 
         [DllImport("Devices/Tactrix_J2534/tactrix_op_x86.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int WriteTuneProgress();
 
         [DllImport("Devices/Tactrix_J2534/tactrix_op_x86.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int RecoverOEMOrStock(uint pChannelID, byte[] pOEMOrStockFileuint8_ts);
+        public static extern int RecoverOEMOrStock(uint pChannelID, byte[] pOEMOrStockFileBytes);
 
         [DllImport("Devices/Tactrix_J2534/tactrix_op_x86.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int RecoverOEMOrStockProgress();
@@ -255,7 +255,7 @@ namespace PeldaRo.Core.Devices
         {
             // The driver's progress value is passed through as a decimal and no error status is
             // checked, so Code is always "OK".
-            return new ResultInformation<decimal>() { Body = Convert.ToDecimal(WriteTuneProgress()), Code = "OK" };
+            return new ResultInformation<decimal>() { Body = WriteTuneProgress(), Code = "OK" };
         }
 
         public ResultInformation RecoverOEMOrStock(string oemOrStockFilePath, bool diagnosticFirewall)
@@ -283,7 +283,7 @@ namespace PeldaRo.Core.Devices
 
         public ResultInformation<decimal> GetRecoverOEMOrStockProgress()
         {
-            return new ResultInformation<decimal>() { Body = Convert.ToDecimal(RecoverOEMOrStockProgress()), Code = "OK" };
+            return new ResultInformation<decimal>() { Body = RecoverOEMOrStockProgress(), Code = "OK" };
         }
 
         public ResultInformation<List<DTCInformation>> ReadDTC(bool diagnosticFirewall)
