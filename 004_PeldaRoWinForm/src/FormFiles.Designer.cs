@@ -18,7 +18,7 @@ namespace PeldaRo.WinForm
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormFiles));
             treeViewFiles = new System.Windows.Forms.TreeView();
             panelAction = new System.Windows.Forms.Panel();
-            button1 = new System.Windows.Forms.Button();
+            buttonPurchaseFile = new System.Windows.Forms.Button();
             buttonCancel = new System.Windows.Forms.Button();
             buttonOK = new System.Windows.Forms.Button();
             panelAction.SuspendLayout();
@@ -32,11 +32,11 @@ namespace PeldaRo.WinForm
             treeViewFiles.Name = "treeViewFiles";
             treeViewFiles.Size = new System.Drawing.Size(297, 298);
             treeViewFiles.TabIndex = 0;
-            treeViewFiles.DoubleClick += treeViewVehicles_DoubleClick;
+            treeViewFiles.DoubleClick += treeViewFiles_DoubleClick;
             // 
             // panelAction
             // 
-            panelAction.Controls.Add(button1);
+            panelAction.Controls.Add(buttonPurchaseFile);
             panelAction.Controls.Add(buttonCancel);
             panelAction.Controls.Add(buttonOK);
             panelAction.Dock = System.Windows.Forms.DockStyle.Bottom;
@@ -46,17 +46,17 @@ namespace PeldaRo.WinForm
             panelAction.Size = new System.Drawing.Size(297, 37);
             panelAction.TabIndex = 1;
             // 
-            // button1
+            // buttonPurchaseFile
             // 
-            button1.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            button1.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Underline, System.Drawing.GraphicsUnit.Point);
-            button1.Location = new System.Drawing.Point(12, 8);
-            button1.Name = "button1";
-            button1.Size = new System.Drawing.Size(90, 23);
-            button1.TabIndex = 5;
-            button1.Text = "Purchase File";
-            button1.UseVisualStyleBackColor = true;
-            button1.Click += button1_Click;
+            buttonPurchaseFile.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            buttonPurchaseFile.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Underline, System.Drawing.GraphicsUnit.Point);
+            buttonPurchaseFile.Location = new System.Drawing.Point(12, 8);
+            buttonPurchaseFile.Name = "buttonPurchaseFile";
+            buttonPurchaseFile.Size = new System.Drawing.Size(90, 23);
+            buttonPurchaseFile.TabIndex = 5;
+            buttonPurchaseFile.Text = "Purchase File";
+            buttonPurchaseFile.UseVisualStyleBackColor = true;
+            buttonPurchaseFile.Click += buttonPurchaseFile_Click;
             // 
             // buttonCancel
             // 
@@ -108,6 +108,6 @@ namespace PeldaRo.WinForm
         private System.Windows.Forms.Panel panelAction;
         private System.Windows.Forms.Button buttonCancel;
         private System.Windows.Forms.Button buttonOK;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button buttonPurchaseFile;
     }
 }

@@ -40,13 +40,13 @@ namespace PeldaRo.WinForm
 
         private void FormFiles_Load(object sender, EventArgs e)
         {
-            var event_args = new FileLogic.ListExecutionArgs();
-            event_args.Request = new BaseRequest<PeldaRo.Api.Models.File.List.ListRequestBody>();
-            event_args.Request.Body = new PeldaRo.Api.Models.File.List.ListRequestBody();
-            event_args.Request.Body.Type = curType;
-            event_args.Request.Body.CalibrationNumber = curCalibrationNumber;
+            var executionArgs = new FileLogic.ListExecutionArgs();
+            executionArgs.Request = new BaseRequest<PeldaRo.Api.Models.File.List.ListRequestBody>();
+            executionArgs.Request.Body = new PeldaRo.Api.Models.File.List.ListRequestBody();
+            executionArgs.Request.Body.Type = curType;
+            executionArgs.Request.Body.CalibrationNumber = curCalibrationNumber;
             // The call is not awaited; results arrive through FileLogic_OnList.
-            _ = PeldaRo.Core.Common.Singleton<FileLogic>.Instance.ListAsync(event_args).
+            _ = PeldaRo.Core.Common.Singleton<FileLogic>.Instance.ListAsync(executionArgs).
                 ConfigureAwait(false);
         }
 
@@ -117,7 +117,7 @@ namespace PeldaRo.WinForm
         /// <summary>
         /// Double-clicking a file node accepts it like OK.
         /// </summary>
-        private void treeViewVehicles_DoubleClick(object sender, EventArgs e)
+        private void treeViewFiles_DoubleClick(object sender, EventArgs e)
         {
             if (SelectedFile == null)
             {
@@ -128,7 +128,7 @@ namespace PeldaRo.WinForm
             DialogResult = DialogResult.OK;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonPurchaseFile_Click(object sender, EventArgs e)
         {
             var formFileList = new FormFileList(curCalibrationNumber);
 
