@@ -31,7 +31,7 @@ namespace PeldaRo.WinForm
         /// <summary>
         /// 校准编号
         /// </summary>
-        string CallibrationNumber { get; set; }
+        string CalibrationNumber { get; set; }
 
         /// <summary>
         /// 校准编码
@@ -40,11 +40,11 @@ namespace PeldaRo.WinForm
         public FormFileList(string calibrationNumber)
         {
             InitializeComponent();
-            this.CallibrationNumber = calibrationNumber;
+            this.CalibrationNumber = calibrationNumber;
 
             // The singleton keeps a reference to this form through OnList until the form closes.
-            Singleton<PurchasedFilesLogic>.Instance!.OnList += FormPurchaseList_OnList;
-            FormClosed += (s, e) => Singleton<PurchasedFilesLogic>.Instance!.OnList -= FormPurchaseList_OnList;
+            Singleton<PurchasedFilesLogic>.Instance!.OnList += FormFileList_OnList;
+            FormClosed += (s, e) => Singleton<PurchasedFilesLogic>.Instance!.OnList -= FormFileList_OnList;
         }
         #endregion 
 
@@ -55,7 +55,7 @@ namespace PeldaRo.WinForm
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void FormPurchaseList_Load(object sender, EventArgs e)
+        private void FormFileList_Load(object sender, EventArgs e)
         {
            
             // The request carries only the calibration number given to the constructor.
@@ -65,7 +65,7 @@ namespace PeldaRo.WinForm
                 {
                     Body = new Api.Models.PurchasedFiles.GetFileList.ListRequestBody()
                     {
-                        CalibrationNumber = CallibrationNumber
+                        CalibrationNumber = this.CalibrationNumber
                     }
                 }
             };
@@ -81,7 +81,7 @@ namespace PeldaRo.WinForm
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void FormPurchaseList_OnList(object? sender, PurchasedFilesLogic.OnListEventArgs e)
+        private void FormFileList_OnList(object? sender, PurchasedFilesLogic.OnListEventArgs e)
         {
             // On a modal form, setting DialogResult closes it, so the caller sees Abort. Other
             // failure codes leave the window open with an empty grid.
@@ -100,23 +100,23 @@ namespace PeldaRo.WinForm
 
             fileItemData = e.Response.Body.DataList;
 
-            dataGridView1.DataSource = fileItemData;
+            dataGridViewFiles.DataSource = fileItemData;
      
-            dataGridView1.ColumnHeadersDefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            dataGridViewFiles.ColumnHeadersDefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
           
-            dataGridView1.ColumnHeadersDefaultCellStyle.Font = new Font(dataGridView1.Font, FontStyle.Bold);
+            dataGridViewFiles.ColumnHeadersDefaultCellStyle.Font = new Font(dataGridViewFiles.Font, FontStyle.Bold);
 
-            dataGridView1.Columns["Price"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;         
+            dataGridViewFiles.Columns["Price"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;         
 
-            // Columns come from FileItem property order. dataGridView1_CellClick reads cells 0 to
-            // 4 as id, file name, amount, status and calibration number. Columns 0 and 4 are
-            // hidden but keep their values.
-            dataGridView1.Columns[0].Visible = false;
-            dataGridView1.Columns[4].Visible = false;
+            // Columns come from FileItem property order. dataGridViewFiles_CellClick reads cells
+            // 0 to 4 as id, file name, amount, status and customer id. Columns 0 and 4 are hidden
+            // but keep their values.
+            dataGridViewFiles.Columns[0].Visible = false;
+            dataGridViewFiles.Columns[4].Visible = false;
 
-            dataGridView1.CellPainting += dataGridView1_CellPainting;
+            dataGridViewFiles.CellPainting += dataGridViewFiles_CellPainting;
 
-            dataGridView1.CellClick += dataGridView1_CellClick;
+            dataGridViewFiles.CellClick += dataGridViewFiles_CellClick;
 
         }
 
@@ -129,13 +129,13 @@ namespace PeldaRo.WinForm
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void dataGridView1_CellPainting(object? sender, DataGridViewCellPaintingEventArgs e)
+        private void dataGridViewFiles_CellPainting(object? sender, DataGridViewCellPaintingEventArgs e)
         {
             // RowIndex -1 is the header row. Convert.ToBoolean turns a null value into false, so
             // such rows show the buy image.
-            if (e.ColumnIndex == dataGridView1.Columns["Action"].Index && e.RowIndex >= 0)
+            if (e.ColumnIndex == dataGridViewFiles.Columns["Action"].Index && e.RowIndex >= 0)
             {    
-                var purchased = Convert.ToBoolean(dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+                var purchased = Convert.ToBoolean(dataGridViewFiles.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
 
                 e.PaintBackground(e.ClipBounds, true); 
 
@@ -152,7 +152,7 @@ namespace PeldaRo.WinForm
                 }
                 else
                 {
-                    //Pruchased文本
+                    //Purchased文本
                     Color textColor = Color.White;
 
                     e.Graphics.FillRectangle(Brushes.DarkOliveGreen, e.CellBounds);
@@ -185,15 +185,15 @@ namespace PeldaRo.WinForm
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private async void dataGridView1_CellClick(object? sender, DataGridViewCellEventArgs e)
+        private async void dataGridViewFiles_CellClick(object? sender, DataGridViewCellEventArgs e)
         {
             // Only a click on the Action cell of a data row starts a purchase; other cells just
             // select the row.
-            if (e.RowIndex >= 0 && e.ColumnIndex == dataGridView1.Columns["Action"].Index)
+            if (e.RowIndex >= 0 && e.ColumnIndex == dataGridViewFiles.Columns["Action"].Index)
             {
                 this.Cursor = Cursors.WaitCursor;
 
-                var row = dataGridView1.Rows[e.RowIndex];
+                var row = dataGridViewFiles.Rows[e.RowIndex];
 
                 var id = row.Cells[0].Value.ToString(); 
                 var fileName = row.Cells[1].Value.ToString();
@@ -202,7 +202,7 @@ namespace PeldaRo.WinForm
 
                 var status = row.Cells[3].Value.ToString();
 
-                var calibrationNumber = row.Cells[4].Value.ToString();
+                var customerId = row.Cells[4].Value.ToString();
 
                 double amountDouble = Convert.ToDouble(fileAmount);
 
@@ -236,26 +236,26 @@ namespace PeldaRo.WinForm
                 MessageBox.Show("Please complete transaction on browser");
 
                 // No payment is made for a transaction the server did not store.
-                var token = await CustomerTransactionLogic.CustomerTransactionAdd(amountDouble, calibrationNumber!, id!);
+                var token = await CustomerTransactionLogic.CustomerTransactionAdd(amountDouble, customerId!, id!);
 
-                var PayLink = token == null ? null : new PayPalPayment(token).CreatePayment(amountDouble, currency);
+                var payLink = token == null ? null : new PayPalPayment(token).CreatePayment(amountDouble, currency);
 
                 // A null or empty link opens no browser.
-                if (!string.IsNullOrEmpty(PayLink))
+                if (!string.IsNullOrEmpty(payLink))
                 {
                     // UseShellExecute is needed for .NET to hand a URL to the default browser. On
                     // other platforms nothing opens and no message is shown.
                     if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                     {
-                        Process.Start(new ProcessStartInfo(PayLink) { UseShellExecute = true });
+                        Process.Start(new ProcessStartInfo(payLink) { UseShellExecute = true });
                     }
                     else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                     {
-                        Process.Start("xdg-open", PayLink);
+                        Process.Start("xdg-open", payLink);
                     }
                     else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
                     {
-                        Process.Start("open", PayLink);
+                        Process.Start("open", payLink);
                     }
                 }
                 else
@@ -281,29 +281,29 @@ namespace PeldaRo.WinForm
             base.Dispose(disposing);
         }
 
-        DataGridView dataGridView1;
+        DataGridView dataGridViewFiles;
 
         private void InitializeComponent()
         {
-            dataGridView1 = new DataGridView();           
+            dataGridViewFiles = new DataGridView();           
 
-            ((System.ComponentModel.ISupportInitialize)dataGridView1).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)dataGridViewFiles).BeginInit();
 
             SuspendLayout();
 
-            dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            dataGridViewFiles.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 
-            dataGridView1.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            dataGridViewFiles.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
 
-            dataGridView1.Location = new Point(1, 1);
+            dataGridViewFiles.Location = new Point(1, 1);
 
-            dataGridView1.Name = "dataGridView1";
+            dataGridViewFiles.Name = "dataGridViewFiles";
 
-            dataGridView1.RowTemplate.Height = 25;
+            dataGridViewFiles.RowTemplate.Height = 25;
 
-            dataGridView1.Size = new Size(798, 444);
+            dataGridViewFiles.Size = new Size(798, 444);
 
-            dataGridView1.TabIndex = 0;           
+            dataGridViewFiles.TabIndex = 0;           
             
             AutoScaleDimensions = new SizeF(7F, 15F);
 
@@ -311,7 +311,7 @@ namespace PeldaRo.WinForm
 
             ClientSize = new Size(800, 450);
 
-            Controls.Add(dataGridView1);
+            Controls.Add(dataGridViewFiles);
 
             Name = "FormFileList";
 
@@ -319,9 +319,9 @@ namespace PeldaRo.WinForm
 
             Text = "FileList";
 
-            Load += FormPurchaseList_Load;
+            Load += FormFileList_Load;
             
-            ((System.ComponentModel.ISupportInitialize)dataGridView1).EndInit();
+            ((System.ComponentModel.ISupportInitialize)dataGridViewFiles).EndInit();
 
             ResumeLayout(false);
         }

@@ -93,7 +93,7 @@ namespace PeldaRo.Tests
                 bool clicked = false;
                 WindowRunner.ShowDialog(() => new FormFileList("06A906032HN"), form =>
                 {
-                    var grid = WindowRunner.Find<DataGridView>(form, "dataGridView1");
+                    var grid = WindowRunner.Find<DataGridView>(form, "dataGridViewFiles");
                     if (grid.Rows.Count == 0 || (unbought != null && !clicked))
                     {
                         return false;
