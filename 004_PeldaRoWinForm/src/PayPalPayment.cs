@@ -66,8 +66,7 @@ namespace PeldaRo.WinForm
             };
             var createdPayment = payment.Create(apiContext);
             // The rel match is case-sensitive.
-            var timeout = createdPayment.links.FirstOrDefault(x => x.rel.Equals("approval_url"))?.href;
-            return timeout;
+            return createdPayment.links.FirstOrDefault(x => x.rel.Equals("approval_url"))?.href;
         }
     }
 }
