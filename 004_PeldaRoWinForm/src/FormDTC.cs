@@ -367,10 +367,10 @@ public partial class FormDTC : Form
     private System.Windows.Forms.Button buttonClearDTC;
 
     // 外层面板
-    private Panel panel1 = null!;
+    private Panel panelOuter = null!;
 
     // 按钮面板
-    private Panel panel2 = null!;
+    private Panel panelButtons = null!;
 
     /// <summary>
     /// 设计器自动生成方法
@@ -380,10 +380,10 @@ public partial class FormDTC : Form
         richTextBoxDTC = new RichTextBox();
         buttonReadDTC = new Button();
         buttonClearDTC = new Button();
-        panel1 = new Panel();
-        panel2 = new Panel();
-        panel1.SuspendLayout();
-        panel2.SuspendLayout();
+        panelOuter = new Panel();
+        panelButtons = new Panel();
+        panelOuter.SuspendLayout();
+        panelButtons.SuspendLayout();
         SuspendLayout();
         // 
         // richTextBoxDTC
@@ -423,39 +423,39 @@ public partial class FormDTC : Form
         buttonClearDTC.UseVisualStyleBackColor = true;
         buttonClearDTC.Click += buttonClearDTC_Click;
         // 
-        // panel1
+        // panelOuter
         // 
-        panel1.BackColor = Color.Transparent;
-        panel1.Controls.Add(panel2);
-        panel1.Controls.Add(richTextBoxDTC);
-        panel1.Location = new Point(0, 1);
-        panel1.Name = "panel1";
-        panel1.Size = new Size(633, 439);
-        panel1.TabIndex = 10;
+        panelOuter.BackColor = Color.Transparent;
+        panelOuter.Controls.Add(panelButtons);
+        panelOuter.Controls.Add(richTextBoxDTC);
+        panelOuter.Location = new Point(0, 1);
+        panelOuter.Name = "panelOuter";
+        panelOuter.Size = new Size(633, 439);
+        panelOuter.TabIndex = 10;
         // 
-        // panel2
+        // panelButtons
         // 
-        panel2.BackColor = Color.LightGray;
-        panel2.Controls.Add(buttonReadDTC);
-        panel2.Controls.Add(buttonClearDTC);
-        panel2.Location = new Point(2, 351);
-        panel2.Name = "panel2";
-        panel2.Size = new Size(631, 88);
-        panel2.TabIndex = 10;
+        panelButtons.BackColor = Color.LightGray;
+        panelButtons.Controls.Add(buttonReadDTC);
+        panelButtons.Controls.Add(buttonClearDTC);
+        panelButtons.Location = new Point(2, 351);
+        panelButtons.Name = "panelButtons";
+        panelButtons.Size = new Size(631, 88);
+        panelButtons.TabIndex = 10;
         // 
         // FormDTC
         // 
         AutoScaleDimensions = new SizeF(7F, 15F);
         AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(633, 440);
-        Controls.Add(panel1);
+        Controls.Add(panelOuter);
         Name = "FormDTC";
         StartPosition = FormStartPosition.CenterScreen;
         Text = "DTC";
         FormClosed += FormDTC_FormClosed;
         Load += FormDTC_Load;
-        panel1.ResumeLayout(false);
-        panel2.ResumeLayout(false);
+        panelOuter.ResumeLayout(false);
+        panelButtons.ResumeLayout(false);
         ResumeLayout(false);
     }
 }
